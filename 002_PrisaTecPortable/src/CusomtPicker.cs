@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace PrisaTec.Portable
+{
+    public class CusomtPicker : Picker
+    {
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Globalization;
+using System.Reflection;
+using System.Resources;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+
+namespace PrisaTec.Portable
+{
+    [ContentProperty(nameof(Text))]
+    internal class TranslateExtension : IMarkupExtension
+    {
+        const string ResourceId = "PrisaTec.Portable.AppResources";
+        public string Text { get; set; }
+        public object ProvideValue(IServiceProvider serviceProvider)
+        {
+            if (Text == null)
+                return null;
+
+            var Type = typeof(TranslateExtension);
+            var Assemblyname = Type.GetTypeInfo().Assembly;
+            ResourceManager resourceMan = new ResourceManager(ResourceId, Assemblyname);
+
+            var translation = resourceMan.GetString(Text, CultureInfo.CurrentCulture);
+            return translation;
+        }
+    }
+}
