@@ -20,7 +20,7 @@ namespace PrisaTec.CommonLibrary
 
         public static string GetToken = "/identitymanager/connect/token";
         /// <summary>
-        /// Has no leading slash, unlike its siblings; GetHttpsScreens adds "//" to make up for it.
+        /// Has no leading slash, unlike its siblings; GetHttpsScreens adds it.
         /// </summary>
         public static string GetScreens = "ChartConfigurationApi/v1/navigation?id=0";
         public static string GetTrees = "/ChartConfigurationApi/v1/navigation?id=0";

@@ -260,9 +260,9 @@ namespace PRISATEC.CommonLibrary
             string json = "";
             try
             {
-                // Uses a double slash because GetScreens, unlike the other paths, has no leading
-                // slash.
-                var url = "https://" + Constants.IPAddress + "//" + Constants.Website + Constants.GetScreens;
+                // Adds the slash after the site because GetScreens, unlike the other paths, has no
+                // leading slash.
+                var url = "https://" + Constants.IPAddress + "/" + Constants.Website + "/" + Constants.GetScreens;
                 var client = new RestClient(url);
                 client.Timeout = 10000;
                 var request = new RestRequest(Method.GET);

@@ -1,0 +1,9 @@
+namespace PrisaTec.PhoneHost
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+        }
+    }
+}
