@@ -3,17 +3,12 @@ using System.Linq;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static Xamarin.Essentials.Permissions;
 using Telerik.XamarinForms.Primitives;
 using PrisaTec.CommonLibrary;
 using System.Net;
-using PrisaTec.CommonLibrary.Model.Response.ReadSettings;
 using System.Threading;
-using PrisaTec.CommonLibrary.Model.Response;
 using PrisaTec.Portable.HorizontalListView;
-using Telerik.XamarinForms.DataControls.ListView;
 using System.Collections.ObjectModel;
-using PrisaTec.CommonLibrary.Model.Request;
 using System.Threading.Tasks;
 using PRISATEC.CommonLibrary.Service;
 using Xamarin.Essentials;

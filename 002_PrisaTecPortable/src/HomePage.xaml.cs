@@ -1,5 +1,4 @@
 using System;
-using PrisaTec.Portable.Helper;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;

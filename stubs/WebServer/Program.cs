@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
@@ -79,6 +80,14 @@ namespace PrisaTec.WebServer
                 }
             });
             var app = builder.Build();
+
+            // ReadSettingsUpdated asks for "site//Setting/Read/": repeated slashes count as one.
+            app.Use((context, next) =>
+            {
+                context.Request.Path = new PathString(Regex.Replace(context.Request.Path.Value, "/{2,}", "/"));
+                return next(context);
+            });
+            app.UseRouting();
 
             app.MapGet("/{site}/app/islicensed", (HttpContext context, string site) =>
                 Site(site) ?? Json(LicenceRefused));
