@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Net.Http;
@@ -88,9 +89,9 @@ namespace PrisaTec.Portable
             StringBuilder jsScript = new StringBuilder();
             jsScript.AppendLine("if (window.MobileSupports != null) {");
             // The "0.########" format keeps up to eight decimals and drops trailing zeros, so 12.5
-            // becomes "12.5".
-            jsScript.AppendLine("window.MobileSupports.MyPosition.Latitude = " + latitude.ToString("0.########") + ";");
-            jsScript.AppendLine("window.MobileSupports.MyPosition.Longitude = " + longitude.ToString("0.########") + ";");
+            // becomes "12.5", with a point whatever the chosen language.
+            jsScript.AppendLine("window.MobileSupports.MyPosition.Latitude = " + latitude.ToString("0.########", CultureInfo.InvariantCulture) + ";");
+            jsScript.AppendLine("window.MobileSupports.MyPosition.Longitude = " + longitude.ToString("0.########", CultureInfo.InvariantCulture) + ";");
             jsScript.AppendLine("window.MobileSupports.MyPositionChanged();");
             jsScript.AppendLine("}");
             webViewControl.Eval(jsScript.ToString());

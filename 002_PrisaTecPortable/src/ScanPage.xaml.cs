@@ -13,8 +13,8 @@ namespace PrisaTec.Portable
     public partial class ScanPage : ContentPage
     {
         /// <summary>
-        /// This is set once the Scan button is used. After that, OnAppearing no longer opens the
-        /// scanner automatically.
+        /// This is set once the scanner has been opened, by OnAppearing or by the Scan button.
+        /// After that, OnAppearing no longer opens the scanner automatically.
         /// </summary>
         private bool scanButtonClicked;
         private string currentScannedItem = string.Empty;
@@ -55,6 +55,7 @@ namespace PrisaTec.Portable
             }
 
             var scannerPage = new ZXingScannerPage();
+            scanButtonClicked = true;
 
             await Navigation.PushModalAsync(scannerPage);
 

@@ -22,9 +22,6 @@ namespace PrisaTec.PhoneHost
     /// </summary>
     public sealed class Phone : SynchronizationContext, IPlatformServices, IDisposable
     {
-        private static readonly BindablePropertyKey IsFocusedPropertyKey = (BindablePropertyKey)typeof(VisualElement)
-            .GetField("IsFocusedPropertyKey", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-
         private readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
         private readonly Thread mainThread;
         private readonly TextWriter output;
@@ -197,7 +194,7 @@ namespace PrisaTec.PhoneHost
                 {
                     visual.FocusChangeRequested += (sender, e) =>
                     {
-                        ((IElementController)visual).SetValueFromRenderer(IsFocusedPropertyKey, e.Focus);
+                        ((IElementController)visual).SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, e.Focus);
                         e.Result = true;
                     };
                 }
@@ -206,6 +203,7 @@ namespace PrisaTec.PhoneHost
 
         public void Dispose()
         {
+            MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
             queue.CompleteAdding();
         }
 

@@ -32,29 +32,39 @@ namespace PrisaTec.PhoneHost
             string rest = words.Length > 1 ? words[1] : "";
             string[] pair = rest.Split(' ', 2);
             string last = pair.Length > 1 ? pair[1] : "";
-            phone.Invoke(() =>
+            try
             {
-                switch (words[0])
-                {
-                    case "": break;
-                    case "show": Show(); break;
-                    case "type": Type(pair[0], last); break;
-                    case "tap": Tap(rest); break;
-                    case "pick": Pick(pair[0], last); break;
-                    case "cancel": Find(rest, t => t is Picker, picker => MessagingCenter.Send<object>(picker.Target, "Cancel_Clicked")); break;
-                    case "scan": Scan(rest); break;
-                    case "back": Back(); break;
-                    default: phone.Write("commands: " + Commands); break;
-                }
-            });
+                phone.Invoke(() => Run(words[0], rest, pair[0], last));
+            }
+            catch (InvalidOperationException e)
+            {
+                // On a phone an exception that nothing catches ends the app.
+                phone.Write("crash: " + e.InnerException?.GetType().Name + ": " + e.Message);
+            }
             phone.Settle();
+        }
+
+        private void Run(string command, string rest, string first, string last)
+        {
+            switch (command)
+            {
+                case "": break;
+                case "show": Show(); break;
+                case "type": Type(first, last); break;
+                case "tap": Tap(rest); break;
+                case "pick": Pick(first, last); break;
+                case "cancel": Find(rest, t => t is Picker, picker => MessagingCenter.Send<object>(picker.Target, "Cancel_Clicked")); break;
+                case "scan": Scan(rest); break;
+                case "back": Back(); break;
+                default: phone.Write("commands: " + Commands); break;
+            }
         }
 
         private void Show()
         {
             foreach (Shown shown in Elements())
             {
-                phone.Write(shown.Heading ?? $"{shown.Number,3}. {(shown.Name == null ? "" : shown.Name + " ")}{shown.Target.GetType().Name}: {shown.Description}");
+                phone.Write(shown.Heading ?? $"{shown.Number,3}. {(shown.Name == null ? "" : shown.Name + " ")}{shown.Kind ?? shown.Target.GetType().Name}: {shown.Description}");
             }
         }
 
@@ -78,6 +88,7 @@ namespace PrisaTec.PhoneHost
                 switch (shown.Target)
                 {
                     case ToolbarItem item: ((IMenuItemController)item).Activate(); break;
+                    case MasterDetailPage drawer: drawer.IsPresented = !drawer.IsPresented; break;
                     case Button button: button.SendClicked(); break;
                     case ImageButton button: button.SendClicked(); break;
                     case RadCheckBox box: box.IsChecked = !(box.IsChecked ?? false); break;
@@ -178,11 +189,16 @@ namespace PrisaTec.PhoneHost
             }
             list.Add(new Shown { Heading = $"page: {page.GetType().Name} \"{page.Title}\"" });
             var names = NamesIn(page);
-            if (page.Parent is NavigationPage)
+            if (page.Parent is NavigationPage && !NavigationPage.GetHasNavigationBar(page))
             {
-                if (!NavigationPage.GetHasNavigationBar(page))
+                list.Add(new Shown { Heading = "bar: hidden" });
+            }
+            else if (page.Parent is NavigationPage)
+            {
+                if (phone.App.MainPage is MasterDetailPage drawer)
                 {
-                    list.Add(new Shown { Heading = "bar: hidden" });
+                    // The bar's button that opens and closes the menu.
+                    list.Add(new Shown { Number = Count(list), Name = "menu", Kind = "bar button", Target = drawer, Text = "menu", Description = "\"menu\"" });
                 }
                 foreach (ToolbarItem item in page.ToolbarItems)
                 {
@@ -200,7 +216,8 @@ namespace PrisaTec.PhoneHost
 
         private void Walk(Element element, Dictionary<Element, string> names, List<Shown> list)
         {
-            if (element is VisualElement visual && !visual.IsVisible)
+            // A picker's dialog stays open over the page while the picker has focus.
+            if (element is VisualElement visual && !visual.IsVisible && !(element is Picker && visual.IsFocused))
             {
                 return;
             }
@@ -214,11 +231,11 @@ namespace PrisaTec.PhoneHost
                     foreach (object item in listView.ItemsSource ?? new object[0])
                     {
                         string text = CellText(listView, item, out int level);
-                        list.Add(new Shown { Number = list.Count, Target = listView, Item = item, Text = text, Description = new string(' ', level * 2) + "\"" + text + "\"" });
+                        list.Add(new Shown { Number = Count(list), Kind = "item", Target = listView, Item = item, Text = text, Description = new string(' ', level * 2) + "\"" + text + "\"" });
                     }
                     return;
                 case Picker picker:
-                    Add(list, names, picker, null, $"[{string.Join(", ", picker.Items)}] choice: {picker.SelectedItem?.ToString() ?? "none"}" + (picker.IsFocused ? " (dialog open)" : ""));
+                    Add(list, names, picker, null, $"[{string.Join(", ", picker.Items)}] choice: {(picker.SelectedIndex < 0 ? "none" : picker.Items[picker.SelectedIndex])}" + (picker.IsFocused ? " (dialog open)" : ""));
                     return;
                 case InputView input:
                     string placeholder = (input as Entry)?.Placeholder ?? (input as SearchBar)?.Placeholder;
@@ -251,7 +268,8 @@ namespace PrisaTec.PhoneHost
                     Add(list, names, webView, null, (webView.Source as UrlWebViewSource)?.Url);
                     return;
                 case Image image:
-                    Add(list, names, image, TextOf(image.BindingContext), (image.Source as FileImageSource)?.File);
+                    string title = TextOf(image.BindingContext);
+                    Add(list, names, image, title, (title == null ? "" : "\"" + title + "\" ") + (image.Source as FileImageSource)?.File);
                     return;
                 case View view when Taps(view).Any():
                     Add(list, names, view, TextOf(view.BindingContext), null);
@@ -268,7 +286,7 @@ namespace PrisaTec.PhoneHost
             names.TryGetValue(target, out string name);
             list.Add(new Shown
             {
-                Number = list.Count,
+                Number = Count(list),
                 Name = name,
                 Target = target,
                 Text = text,
@@ -315,6 +333,11 @@ namespace PrisaTec.PhoneHost
             return names;
         }
 
+        private static int Count(List<Shown> list)
+        {
+            return list.Count(e => e.Heading == null) + 1;
+        }
+
         private static IEnumerable<TapGestureRecognizer> Taps(View view)
         {
             return view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
@@ -330,6 +353,7 @@ namespace PrisaTec.PhoneHost
         private class Shown
         {
             public string Heading;
+            public string Kind;
             public int Number;
             public string Name;
             public object Target;

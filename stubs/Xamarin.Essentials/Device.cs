@@ -21,7 +21,7 @@ namespace Xamarin.Essentials
         private static readonly object fileLock = new object();
 
         private static string FilePath =>
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "PrisaTec", "securestorage.json");
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "PrisaTec", "securestorage.json");
 
         public static Task<string> GetAsync(string key)
         {
