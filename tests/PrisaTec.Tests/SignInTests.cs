@@ -56,12 +56,13 @@ namespace PrisaTec.Tests
             phone.Start();
 
             Assert.Contains("pickerWebSites Picker: [InTouchWeb, Other] choice: InTouchWeb (dialog open)", phone.Run("tap btnOpenWebSite", "show"));
-            string screen = phone.Run("pick pickerWebSites Other", "show");
+            // The second time the first item is chosen already, so only the picker's Unfocused
+            // handler hides it when the dialog is cancelled.
+            Assert.DoesNotContain("pickerWebSites", phone.Run("cancel pickerWebSites", "tap btnOpenWebSite", "cancel pickerWebSites", "show"));
+
+            string screen = phone.Run("tap btnOpenWebSite", "pick pickerWebSites Other", "show");
             Assert.Contains("entryWebSite RadEntry: \"Other\"", screen);
             Assert.DoesNotContain("pickerWebSites", screen);
-
-            // A cancelled dialog closes too: the picker's Unfocused handler hides it.
-            Assert.DoesNotContain("pickerWebSites", phone.Run("tap btnOpenWebSite", "cancel pickerWebSites", "show"));
         }
 
         [Fact]
