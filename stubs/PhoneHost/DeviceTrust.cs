@@ -1,3 +1,4 @@
+// Part of the stand-in for the phone (see Program.cs): its trust store.
 using System.IO;
 using System.Linq;
 using System.Net;

@@ -1,3 +1,4 @@
+// Part of the stand-in for the phone (see Program.cs): the platform and the device.
 using System;
 using System.Collections.Concurrent;
 using System.IO;

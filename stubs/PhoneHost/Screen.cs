@@ -1,3 +1,4 @@
+// Part of the stand-in for the phone (see Program.cs): its screen and touch.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+// Part of the stand-in for the visualisation web server (see Program.cs): its data file's shape.
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
