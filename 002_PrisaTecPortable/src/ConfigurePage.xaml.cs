@@ -311,7 +311,8 @@ namespace PrisaTec.Portable
 
                                 try
                                 {
-                                    // If the first read returns nothing, it is retried over HTTPS.
+                                    // If the first read returns nothing, it is retried over HTTPS,
+                                    // and a second empty read stops the login.
                                     // IsUserhasAuth is set by ReadSettings. The values 4, 3 and 1
                                     // map to access-denied, licence and no-content errors, and any
                                     // other value lets the login continue.
@@ -319,6 +320,11 @@ namespace PrisaTec.Portable
                                     if (string.IsNullOrEmpty(Constants.ReadSettingsResponse))
                                     {
                                         NavigationService.ReadSettings(true);
+                                    }
+                                    if (string.IsNullOrEmpty(Constants.ReadSettingsResponse))
+                                    {
+                                        Device.BeginInvokeOnMainThread(() => DisplayAlert(MainPage.APPNAME, ShowErrorMsg(AppResources.ServerErrorMessage), AppResources.Cancel));
+                                        return;
                                     }
                                     if (Constants.IsUserhasAuth == 4)
                                     {
@@ -338,9 +344,10 @@ namespace PrisaTec.Portable
                                 }
                                 catch (Exception ex)
                                 {                                   
-                                    // Exceptions from ReadSettings are swallowed, so the flow
-                                    // continues to navigation as though the read had succeeded.
-                                    ex.Message.ToString();
+                                    // A failed read stops the login, as a reply that refuses it
+                                    // does.
+                                    Device.BeginInvokeOnMainThread(() => DisplayAlert(MainPage.APPNAME, ShowErrorMsg(ex.Message), AppResources.Cancel));
+                                    return;
                                 }
                             }
                         }
@@ -355,6 +362,11 @@ namespace PrisaTec.Portable
                                 if (string.IsNullOrEmpty(Constants.ReadSettingsResponse))
                                 {
                                     NavigationService.ReadSettings(true);
+                                }
+                                if (string.IsNullOrEmpty(Constants.ReadSettingsResponse))
+                                {
+                                    Device.BeginInvokeOnMainThread(() => DisplayAlert(MainPage.APPNAME, ShowErrorMsg(AppResources.ServerErrorMessage), AppResources.Cancel));
+                                    return;
                                 }
                                 if (Constants.IsUserhasAuth == 4)
                                 {
@@ -375,7 +387,8 @@ namespace PrisaTec.Portable
                             }
                             catch (Exception ex)
                             {                                
-                                ex.Message.ToString();
+                                Device.BeginInvokeOnMainThread(() => DisplayAlert(MainPage.APPNAME, ShowErrorMsg(ex.Message), AppResources.Cancel));
+                                return;
                             }
                             
                             
@@ -488,6 +501,8 @@ namespace PrisaTec.Portable
             using (var cts = new System.Threading.CancellationTokenSource())
             {                
                  var horizontalitems = await ConfigurationManager.Instance.GetAsync(cts.Token);
+                webHorizontalItems.Clear();
+                mapHorizontalItems.Clear();
                 foreach (var item in horizontalitems.Items)
                 {
                     if (item.Page == "WebClient")
@@ -575,8 +590,8 @@ namespace PrisaTec.Portable
 
         private void chkAllowAnynomus_IsCheckedChanged(object sender, Telerik.XamarinForms.Primitives.CheckBox.IsCheckedChangedEventArgs e)
         {
-            // Checking anonymous enables the credential entries, and unchecking disables them.
-            if(Convert.ToBoolean(chkAllowAnynomus.IsChecked))
+            // Checking anonymous disables the credential entries, and unchecking enables them.
+            if(!Convert.ToBoolean(chkAllowAnynomus.IsChecked))
             {
                 entryUserName.IsEnabled = true;
                 entryPassword.IsEnabled = true;

@@ -37,9 +37,9 @@ namespace PrisaTec.Portable
 
             if (entry.WatermarkText == "Server Name / IP Address")
             {
-                if (!Regex.IsMatch(e.NewTextValue, "^[a-zA-Z0-9.-:]*$", RegexOptions.CultureInvariant))
+                if (!Regex.IsMatch(e.NewTextValue, "^[a-zA-Z0-9.:-]*$", RegexOptions.CultureInvariant))
                 {
-                    entry.Text = Regex.Replace(e.NewTextValue, "[^a-zA-Z0-9.-:]", string.Empty);
+                    entry.Text = Regex.Replace(e.NewTextValue, "[^a-zA-Z0-9.:-]", string.Empty);
                 }
             }
             else if (!Regex.IsMatch(e.NewTextValue, "^[\\a-zA-Z0-9_.-]*$", RegexOptions.CultureInvariant))

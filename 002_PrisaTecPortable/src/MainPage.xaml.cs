@@ -121,16 +121,21 @@ namespace PrisaTec.Portable
         {
             var scannerPage = new ZXingScannerPage();
             await Navigation.PushModalAsync(scannerPage);
-            scannerPage.OnScanResult += ScannerPage_OnScanResult;
+            scannerPage.OnScanResult += (result) =>
+            {
+                scannerPage.IsScanning = false;
+                ScannerPage_OnScanResult(result);
+            };
         }
 
         private void ScannerPage_OnScanResult(ZXing.Result result)
         {
             Device.BeginInvokeOnMainThread(async () =>
             {
+                // Set before the pop, whose Appearing shows it.
+                scannedUrl = string.Format("http://{0}/{1}/api/symbol/{2}", ServerName, WebSite, Uri.EscapeDataString(result.Text));
                 await Navigation.PopModalAsync();
                 lblLocation.Text = result.Text;
-                scannedUrl = string.Format("http://{0}/{1}/api/symbol/{2}", ServerName, WebSite, result.Text);
             });
         }
 

@@ -63,8 +63,16 @@ namespace PrisaTec.Portable
             // Update current position
             var request = new GeolocationRequest(GeolocationAccuracy.Medium, TimeSpan.FromSeconds(10));
             // This yields null when no fix arrives within 10 seconds, and the map then gets no
-            // position.
-            var location = await Geolocation.GetLocationAsync(request);
+            // position; the same when location is denied or switched off.
+            Location location = null;
+            try
+            {
+                location = await Geolocation.GetLocationAsync(request);
+            }
+            catch (Exception ex)
+            {
+                ex.Message.ToString();
+            }
 
             if (location != null)
             {
@@ -101,7 +109,15 @@ namespace PrisaTec.Portable
         {
             // Update current position
             var request = new GeolocationRequest(GeolocationAccuracy.Medium, TimeSpan.FromSeconds(10));
-            var location = await Geolocation.GetLocationAsync(request);
+            Location location = null;
+            try
+            {
+                location = await Geolocation.GetLocationAsync(request);
+            }
+            catch (Exception ex)
+            {
+                ex.Message.ToString();
+            }
 
             if (location != null)
             {
@@ -122,6 +138,7 @@ namespace PrisaTec.Portable
             {
                 return;
             }
+            e.Cancel = true;
             Device.OpenUri(new Uri(e.Url));
         }
 

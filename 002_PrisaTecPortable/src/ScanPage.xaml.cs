@@ -60,7 +60,11 @@ namespace PrisaTec.Portable
             await Navigation.PushModalAsync(scannerPage);
 
             scannerPage.OnScanResult += (result) =>
-           ScannerPage_OnScanResult(result);
+            {
+                // One code is shown per scan: the camera stops reporting it while it stays in view.
+                scannerPage.IsScanning = false;
+                ScannerPage_OnScanResult(result);
+            };
         }
 
         void ScannerPage_OnScanResult(ZXing.Result result)
@@ -82,7 +86,7 @@ namespace PrisaTec.Portable
                 string ServerName = await SecureStorage.GetAsync(MainPage.ITSERVERNAME);
                 // The text is escaped so that it stays one path segment: "A 1/2" becomes
                 // "A%201%2F2".
-                MyWebView.Source = string.Format("{0}://{1}/{2}/api/symbol/{3}", "http",
+                MyWebView.Source = string.Format("{0}://{1}/{2}/api/symbol/{3}", Constants.IsHttps ? "https" : "http",
                     ServerName, ConfigurePage.webSite, Uri.EscapeDataString(result.Text));
                 MyWebView.Reload();
                 currentScannedItem = result.Text;
@@ -99,7 +103,10 @@ namespace PrisaTec.Portable
             Navigation.PushModalAsync(scannerPage);
 
             scannerPage.OnScanResult += (result) =>
-           ScannerPage_OnScanResult(result);
+            {
+                scannerPage.IsScanning = false;
+                ScannerPage_OnScanResult(result);
+            };
         }
     }
 }

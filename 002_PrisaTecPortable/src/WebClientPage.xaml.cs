@@ -85,8 +85,10 @@ namespace PrisaTec.Portable
             base.OnAppearing();
             uselan = true;
 
-            // This runs on every appearance. Only an item titled "Scan" does anything, and
-            // navigation happens only when the main page is a HomePage.
+            // This runs on every appearance, so the subscription of the one before is removed
+            // first. Only an item titled "Scan" does anything, and navigation happens only when
+            // the main page is a HomePage.
+            MessagingCenter.Unsubscribe<HorizontalViewModel, HorizontalItem>(this, "ItemSelected");
             MessagingCenter.Subscribe<HorizontalViewModel, HorizontalItem>(this, "ItemSelected", (HorizontalViewModel obj, HorizontalItem item) => {
                 if (item.Title == "Scan")
                 {

@@ -28,7 +28,7 @@ namespace PrisaTec.Portable
             htmlContent = "<html>\r\n<body>\r\n";
             htmlContent += "<iFrame src='" + symbolLink + "?crossOrigin=1' id='symbol' width='640px' height='480px' onload='postMsg()'></iFrame>\r\n";
 
-            htmlContent += "< body >\r\n< script type = 'text/javascript' >\r\n";
+            htmlContent += "</body>\r\n<script type='text/javascript'>\r\n";
 
             htmlContent += " function postMsg(){\r\n";
             htmlContent += "                var iframe = document.getElementById('symbol');\r\n";
@@ -41,8 +41,8 @@ namespace PrisaTec.Portable
             htmlContent += "                win.postMessage(obj, '*');\r\n";
             htmlContent += "            };\r\n";
 
-            htmlContent += "</ script >\r\n";
-            htmlContent += "</ html > ";
+            htmlContent += "</script>\r\n";
+            htmlContent += "</html>";
 
 
             htmlSource.Html = htmlContent;

@@ -129,7 +129,8 @@ namespace PrisaTec.PhoneHost
         {
             if (phone.ShownPage is ZXingScannerPage scanner)
             {
-                scanner.RaiseScanResult(new Result(code, Encoding.UTF8.GetBytes(code), null, BarcodeFormat.QR_CODE));
+                // A code held to the camera stays in view for a few frames.
+                scanner.RaiseScanResult(new Result(code, Encoding.UTF8.GetBytes(code), null, BarcodeFormat.QR_CODE), 3);
             }
             else
             {

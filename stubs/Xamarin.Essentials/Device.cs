@@ -144,7 +144,8 @@ namespace Xamarin.Essentials
 
     /// <summary>
     /// The GPS: the position comes from the setting PHONE_LOCATION ("latitude,longitude", in
-    /// degrees); without it there is no fix and the position is null.
+    /// degrees); without it there is no fix and the position is null, and "off" is location
+    /// switched off, which throws as on a phone.
     /// </summary>
     public static class Geolocation
     {
@@ -154,6 +155,10 @@ namespace Xamarin.Essentials
             if (string.IsNullOrEmpty(setting))
             {
                 return Task.FromResult<Location>(null);
+            }
+            if (setting == "off")
+            {
+                return Task.FromException<Location>(new FeatureNotEnabledException());
             }
             string[] parts = setting.Split(',');
             return Task.FromResult(new Location

@@ -15,11 +15,20 @@ namespace ZXing.Net.Mobile.Forms
         public event ScanResultDelegate OnScanResult;
 
         /// <summary>
-        /// The camera's part: a code read from the picture.
+        /// While set, each frame the camera reads a code from is reported.
         /// </summary>
-        public void RaiseScanResult(Result result)
+        public bool IsScanning { get; set; } = true;
+
+        /// <summary>
+        /// The camera's part: a code read from the picture, reported once for each of the frames
+        /// it stays in view for.
+        /// </summary>
+        public void RaiseScanResult(Result result, int frames)
         {
-            OnScanResult?.Invoke(result);
+            for (int frame = 0; frame < frames && IsScanning; frame++)
+            {
+                OnScanResult?.Invoke(result);
+            }
         }
     }
 }

@@ -113,6 +113,12 @@ namespace PrisaTec.Tests
             Assert.Contains("Latitude = 52.5;", map);
             Assert.Contains("Longitude = 13.25;", map);
             Assert.Contains("reload: http://localhost/InTouchWeb/api/map", phone.Run("tap Refresh"));
+
+            // Location switched off: the map shows with no position.
+            Environment.SetEnvironmentVariable("PHONE_LOCATION", "off");
+            string off = phone.Run("tap menu", "tap Map");
+            Assert.Contains("reload: http://localhost/InTouchWeb/api/map", off);
+            Assert.DoesNotContain("crash:", off);
             Assert.Contains("page: ScanPage \"Scan\"", phone.Run("tap Scan"));
         }
 
@@ -121,12 +127,19 @@ namespace PrisaTec.Tests
         {
             Assert.Contains("page: ZXingScannerPage", SignIn("tap menu", "tap Scan"));
 
+            // The code stays in view for a few frames, and is shown once.
             string scanned = phone.Run("scan Boiler1", "show");
             Assert.Contains("reload: http://localhost/InTouchWeb/api/symbol/Boiler1", scanned);
             Assert.Contains("scannedsymbol Label: \"Boiler1\"", scanned);
+            Assert.DoesNotContain("crash:", scanned);
 
             Assert.DoesNotContain("reload:", phone.Run("tap Scan", "scan Boiler1"));
             Assert.Contains("reload: http://localhost/InTouchWeb/api/symbol/A%201%2F2", phone.Run("tap Scan", "scan A 1/2"));
+
+            // A server signed in to over https serves the scanned symbol over https too.
+            phone.On(() => Constants.IsHttps = true);
+            Assert.Contains("reload: https://localhost/InTouchWeb/api/symbol/Boiler2", phone.Run("tap menu", "tap Scan", "scan Boiler2"));
+            Constants.IsHttps = false;
         }
 
         [Fact]

@@ -69,12 +69,12 @@ namespace PrisaTec.Tests
         public void EntryRules_CapTheLengthAndStripWhatIsNotAllowed()
         {
             string screen = phone.Start().Run(
-                "type entryServerName local host:80/x",
+                "type entryServerName my- host:80/x",
                 "type entryUserName plant\\op{er}a~tor é",
                 "type entryPassword " + new string('p', 40),
                 "show");
 
-            Assert.Contains("entryServerName RadEntry: \"localhost:80/x\"", screen);
+            Assert.Contains("entryServerName RadEntry: \"my-host:80x\"", screen);
             Assert.Contains("entryUserName RadEntry: \"plant\\operator \"", screen);
             Assert.Contains("entryPassword RadEntry: \"" + new string('*', 32) + "\"", screen);
         }
@@ -84,7 +84,7 @@ namespace PrisaTec.Tests
         {
             phone.Start();
 
-            Assert.Contains("not enabled: entryUserName", phone.Run("tap chkAllowAnynomus", "tap chkAllowAnynomus", "type entryUserName operator"));
+            Assert.Contains("not enabled: entryUserName", phone.Run("tap chkAllowAnynomus", "type entryUserName operator"));
             Assert.Contains("not enabled: entryPassword", phone.Run("type entryPassword operator1"));
             Assert.Contains("entryUserName RadEntry: \"operator\"", phone.Run("tap chkAllowAnynomus", "type entryUserName operator", "show"));
         }
@@ -131,6 +131,13 @@ namespace PrisaTec.Tests
             Assert.Contains("alert: InTouch | The user has no access to this web site. | Cancel", phone.Run("type entryUserName visitor", "type entryPassword visitor1", "tap btnOK"));
             Assert.Contains("alert: InTouch | Server is unavailable. | Cancel", phone.Run("type entryServerName nosuchhost.invalid", "tap btnOK"));
             Assert.Contains("alert: InTouch | Server name is incorrect. | Cancel", phone.Run("type entryServerName :", "tap btnOK"));
+
+            // A settings read that fails stops the sign-in.
+            server.Data.AllowAnonymousAccess = false;
+            server.Data.AuthSettings["UseAIM"] = false;
+            string failed = phone.Run("type entryServerName localhost", "type entryPassword wrong", "tap btnOK", "show");
+            Assert.Contains("alert: InTouch | Server is unavailable. | Cancel", failed);
+            Assert.DoesNotContain("page: WebClientPage", failed);
         }
 
         [Fact]
