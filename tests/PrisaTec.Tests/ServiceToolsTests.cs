@@ -38,6 +38,8 @@ namespace PrisaTec.Tests
             Assert.Equal("abc", ServiceTools.GetToken("{\"access_token\":\"abc\",\"expires_in\":3600,\"token_type\":\"Bearer\"}"));
             Assert.True(Constants.IsAuthenticated);
 
+            Assert.Null(ServiceTools.GetToken(""));
+
             Assert.Null(ServiceTools.GetToken("{\"error\":\"invalid_grant\"}"));
             Assert.False(Constants.IsAuthenticated);
         }
@@ -52,6 +54,8 @@ namespace PrisaTec.Tests
             Assert.Equal("aim", ServiceTools.GetClientId("{\"Authority\":\"https://host/identitymanager\",\"ClientId\":\"aim\",\"UseAIM\":true}"));
             Assert.True(Constants.UseAIM);
             Assert.True(Constants.IsHttpsValue);
+
+            Assert.Null(ServiceTools.GetClientId(""));
         }
 
         [Fact]

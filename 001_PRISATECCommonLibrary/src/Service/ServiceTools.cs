@@ -9,15 +9,15 @@ namespace PRISATEC.CommonLibrary.Service
     public class ServiceTools
     {
         /// <summary>
-        /// Values are neither URL-encoded nor escaped; e.g. {a:1,b:2} gives "a=1&amp;b=2". An empty
-        /// dictionary throws, because Substring gets length -1.
+        /// Values are URL-encoded; e.g. {a:1,b:"x y"} gives "a=1&amp;b=x%20y". An empty dictionary
+        /// throws, because Substring gets length -1.
         /// </summary>
         public static string ParametersToString(Dictionary<string, string> parameters)
         {
             string parameterString = string.Empty;
             foreach (var keyvalue in parameters)
             {
-                parameterString += keyvalue.Key + "=" + keyvalue.Value;
+                parameterString += keyvalue.Key + "=" + System.Uri.EscapeDataString(keyvalue.Value);
                 parameterString += "&";
             }
 
@@ -80,8 +80,7 @@ namespace PRISATEC.CommonLibrary.Service
         }
 
         /// <summary>
-        /// An empty or null response leaves token null, so the error check below throws
-        /// NullReferenceException.
+        /// An empty or null response leaves token null, and no token comes back.
         /// </summary>
         public static string GetToken(string response)
         {
@@ -91,13 +90,13 @@ namespace PRISATEC.CommonLibrary.Service
                 token = JsonConvert.DeserializeObject<TokenUtility>(response);
             }
             // Only clears IsAuthenticated; nothing here sets it back to true.
-            if (!string.IsNullOrEmpty(token.error)) { PrisaTec.CommonLibrary.Constants.IsAuthenticated = false; }
-            return token.access_token;
+            if (!string.IsNullOrEmpty(token?.error)) { PrisaTec.CommonLibrary.Constants.IsAuthenticated = false; }
+            return token?.access_token;
         }
 
         /// <summary>
-        /// Sets UseAIM and IsHttpsValue only to true, never back to false. An empty response throws
-        /// on the null settings object.
+        /// Sets UseAIM and IsHttpsValue only to true, never back to false. An empty response gives
+        /// no client id.
         /// </summary>
         public static string GetClientId(string response)
         {
@@ -106,9 +105,9 @@ namespace PRISATEC.CommonLibrary.Service
             {
                 AuthSettings = JsonConvert.DeserializeObject<AuthSettingsUtility>(response);
             }
-            if (AuthSettings.UseAIM) { PrisaTec.CommonLibrary.Constants.UseAIM = true; }
-            if (AuthSettings.Authority.Contains("https:")) { PrisaTec.CommonLibrary.Constants.IsHttpsValue = true; }
-            return AuthSettings.ClientId;
+            if (AuthSettings?.UseAIM == true) { PrisaTec.CommonLibrary.Constants.UseAIM = true; }
+            if (AuthSettings?.Authority.Contains("https:") == true) { PrisaTec.CommonLibrary.Constants.IsHttpsValue = true; }
+            return AuthSettings?.ClientId;
         }
 
         public static RootNodeUtility GetRootNodesUpdated(string response)
