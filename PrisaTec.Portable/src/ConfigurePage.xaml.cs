@@ -81,7 +81,7 @@ namespace PrisaTec.Portable
                 // FULLSCREEN is stored as bool.ToString(), which gives "True" or "False". That is
                 // why the comparison ignores case.
                 if (isFullScreen != null)
-                    chkFullScreen.IsChecked = isFullScreen.Equals("true", StringComparison.OrdinalIgnoreCase) ? true : false;
+                    chkFullScreen.IsChecked = isFullScreen.Equals("true", StringComparison.OrdinalIgnoreCase);
 
 
                 // Only the entry text gets the default site name. The static webSite stays null or
@@ -201,8 +201,6 @@ namespace PrisaTec.Portable
                 // reads the list back.
                 SecureStorage.SetAsync(MainPage.WEBSITELIST, Websitelist + ","+ entryWebSite.Text);
                 NetworkAccess access = Connectivity.NetworkAccess;
-
-                var profiles = Connectivity.ConnectionProfiles;
                     if (access != NetworkAccess.Internet)
                     {
                         Device.BeginInvokeOnMainThread(() => DisplayAlert(MainPage.APPNAME, AppResources.InternetError, AppResources.Cancel));

@@ -144,7 +144,7 @@ namespace PrisaTec.Portable
 
         private void InitTimer()
         {
-            Timer timer = new Timer(new TimerCallback(TimerProc), null, startTimeSpan, periodTimeSpan);
+            Timer timer = new Timer(TimerProc, null, startTimeSpan, periodTimeSpan);
         }
 
         /// <summary>

@@ -18,12 +18,9 @@ namespace PrisaTec.Portable
             if (Text == null)
                 return null;
 
-            var Type = typeof(TranslateExtension);
-            var Assemblyname = Type.GetTypeInfo().Assembly;
-            ResourceManager resourceMan = new ResourceManager(ResourceId, Assemblyname);
+            ResourceManager resourceMan = new ResourceManager(ResourceId, typeof(TranslateExtension).GetTypeInfo().Assembly);
 
-            var translation = resourceMan.GetString(Text, CultureInfo.CurrentCulture);
-            return translation;
+            return resourceMan.GetString(Text, CultureInfo.CurrentCulture);
         }
     }
 }

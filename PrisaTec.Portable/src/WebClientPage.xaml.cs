@@ -157,7 +157,7 @@ namespace PrisaTec.Portable
         {
             Telerik.XamarinForms.Primitives.RadTabView tabView = new Telerik.XamarinForms.Primitives.RadTabView();
 
-            tabView.Header.OverflowButtonTextColor =  Color.FromHex("#ffffff");
+            tabView.Header.OverflowButtonTextColor =  Color.White;
             tabView.Header.BackgroundColor =  Color.FromHex("#0f76c7");
             int i = 0;
 
@@ -181,22 +181,7 @@ namespace PrisaTec.Portable
                 }
                 i++;
 
-                StackLayout st = new StackLayout()
-                {
-                    Orientation = StackOrientation.Horizontal,
-                    Margin = new Thickness(5,0,0,0),
-                    Children = {
-                                    new Label
-                                    {
-                                        Text = item,
-                                        FontSize = 18,
-                                        TextColor = Color.FromHex("#0446a6")
-                                    }
-
-                                }
-                };
-
-                Telerik.XamarinForms.Primitives.TabViewItem itemTab1 = new Telerik.XamarinForms.Primitives.TabViewItem
+                Telerik.XamarinForms.Primitives.TabViewItem itemTab = new Telerik.XamarinForms.Primitives.TabViewItem
                 {
                     Header = new Telerik.XamarinForms.Primitives.TabViewHeaderItem
                     {
@@ -207,7 +192,6 @@ namespace PrisaTec.Portable
                     Content = grid
 
                 };
-                Telerik.XamarinForms.Primitives.TabViewItem itemTab = itemTab1;
                 tabView.Items.Add(itemTab);
             }
             // In tab mode the tab view replaces the whole page content.
@@ -232,13 +216,12 @@ namespace PrisaTec.Portable
             Grid grid = new Grid();
             grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Star) });
             grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(0) });
-            AuthWebView authWeb = new AuthWebView
+            authWebView = new AuthWebView
             {
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Source = GenerateApiUrl(symbolName)
             };
-            authWebView = authWeb;
             grid.Children.Add(authWebView, 0, 0);
             return grid;
         }
@@ -252,7 +235,7 @@ namespace PrisaTec.Portable
                 {
                     if (Constants.IsHttpsValue)
                     {
-                        apiurl = $"{"https:"}//{ConfigurePage.serverName}/{ConfigurePage.webSite}/?localeid={Constants.UserConfiguredLangLcid}&iframe=true&symbol={symbolName}";
+                        apiurl = $"https://{ConfigurePage.serverName}/{ConfigurePage.webSite}/?localeid={Constants.UserConfiguredLangLcid}&iframe=true&symbol={symbolName}";
                     }
                     else
                     {
@@ -261,7 +244,7 @@ namespace PrisaTec.Portable
                 }
                 else if (Constants.IsHttpsValue)
                 {
-                    apiurl = $"{"https:"}//{ConfigurePage.serverName}/{ConfigurePage.webSite}/?localeid={Constants.UserConfiguredLangLcid}&iframe=true&symbol={symbolName}";
+                    apiurl = $"https://{ConfigurePage.serverName}/{ConfigurePage.webSite}/?localeid={Constants.UserConfiguredLangLcid}&iframe=true&symbol={symbolName}";
                 }
                 else
                 {
@@ -280,7 +263,7 @@ namespace PrisaTec.Portable
                     }
                     else
                     {
-                        apiurl = $"{"https:"}//{ConfigurePage.serverName}/{ConfigurePage.webSite}/api/symbol/{symbolName}";
+                        apiurl = $"https://{ConfigurePage.serverName}/{ConfigurePage.webSite}/api/symbol/{symbolName}";
                     }
                 }
                 else

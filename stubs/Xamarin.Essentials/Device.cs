@@ -73,13 +73,6 @@ namespace Xamarin.Essentials
         Internet
     }
 
-    public enum ConnectionProfile
-    {
-        Unknown,
-        Ethernet,
-        WiFi
-    }
-
     /// <summary>
     /// The network, read from this machine's network interfaces.
     /// </summary>
@@ -97,15 +90,6 @@ namespace Xamarin.Essentials
                 return up.Any() ? NetworkAccess.Local : NetworkAccess.None;
             }
         }
-
-        public static IEnumerable<ConnectionProfile> ConnectionProfiles =>
-            UpInterfaces()
-                .Where(i => i.NetworkInterfaceType != NetworkInterfaceType.Loopback)
-                .Select(i => i.NetworkInterfaceType == NetworkInterfaceType.Wireless80211 ? ConnectionProfile.WiFi
-                    : i.NetworkInterfaceType == NetworkInterfaceType.Ethernet ? ConnectionProfile.Ethernet
-                    : ConnectionProfile.Unknown)
-                .Distinct()
-                .ToList();
 
         private static IEnumerable<NetworkInterface> UpInterfaces()
         {

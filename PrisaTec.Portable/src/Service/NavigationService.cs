@@ -170,14 +170,12 @@ namespace PrisaTec.Portable.Service
                 string responseReader = string.Empty;
 
                 HttpWebRequest.DefaultCachePolicy = new System.Net.Cache.HttpRequestCachePolicy(System.Net.Cache.HttpRequestCacheLevel.Default);
-                CookieContainer cookieContainer = new CookieContainer();
-                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(string.Format("{0}{1}/{2}{3}", httpProtocol, ConfigurePage.serverName, ConfigurePage.webSite, Constants.GetReadSettings)) as HttpWebRequest;
+                HttpWebRequest request = WebRequest.Create(string.Format("{0}{1}/{2}{3}", httpProtocol, ConfigurePage.serverName, ConfigurePage.webSite, Constants.GetReadSettings)) as HttpWebRequest;
                 request.Timeout = 6000;
                 GetDomaninAndUsername(ConfigurePage.userName, out userName, out domain);
 
-                System.Net.Cache.HttpRequestCachePolicy requestCachePolicy = new System.Net.Cache.HttpRequestCachePolicy(System.Net.Cache.HttpRequestCacheLevel.NoCacheNoStore);
-                request.CachePolicy = requestCachePolicy;
-                request.CookieContainer = cookieContainer;
+                request.CachePolicy = new System.Net.Cache.HttpRequestCachePolicy(System.Net.Cache.HttpRequestCacheLevel.NoCacheNoStore);
+                request.CookieContainer = new CookieContainer();
                 request.Credentials = new NetworkCredential(userName, ConfigurePage.password, domain);
                 request.Headers.Add(HttpRequestHeader.CacheControl, "no-cache");
 
