@@ -36,7 +36,7 @@ namespace PrisaTec.Portable
         public ConfigurePage()
         {
             Utils.getUserLanguageSettings();
-            Utils.SetCultureToUSEnglish(PrisaTec.CommonLibrary.Constants.UserConfiguredLanguage);
+            Utils.SetCulture(PrisaTec.CommonLibrary.Constants.UserConfiguredLanguage);
             InitializeComponent();
             // Both collections are replaced on every construction. ReadConfig refills them from
             // the configuration, so a new page starts with empty lists.
@@ -422,18 +422,18 @@ namespace PrisaTec.Portable
                     // with the token, using the same 4, 3 and 1 codes as IsUserhasAuth.
                     if (!string.IsNullOrEmpty(Constants.BearerToken))
                    {
-                       int isUserAuthonticate = NavigationService.ReadSettingsUpdated(true, Constants.BearerToken);
-                       if (isUserAuthonticate == 4)
+                       int userAuthState = NavigationService.ReadSettingsUpdated(true, Constants.BearerToken);
+                       if (userAuthState == 4)
                        {
                            Device.BeginInvokeOnMainThread(() => DisplayAlert(MainPage.APPNAME, AppResources.UserAccessError, AppResources.Cancel));
                            return;
                        }
-                       if (isUserAuthonticate == 3)
+                       if (userAuthState == 3)
                        {
                            Device.BeginInvokeOnMainThread(() => DisplayAlert(MainPage.APPNAME, AppResources.LicenseError, AppResources.Cancel));
                            return;
                        }
-                       if (isUserAuthonticate == 1)
+                       if (userAuthState == 1)
                        {
                            Device.BeginInvokeOnMainThread(() => DisplayAlert(MainPage.APPNAME, "No Content..", AppResources.Cancel));
                            return;

@@ -43,10 +43,10 @@ namespace PrisaTec.Portable
                 {
                     // Navigation only happens while the root page is a HomePage. Under any other
                     // root page the selection does nothing.
-                    HomePage scanPage = Application.Current.MainPage as HomePage;
-                    if (scanPage != null)
+                    HomePage homePage = Application.Current.MainPage as HomePage;
+                    if (homePage != null)
                     {
-                        scanPage.NavigateToPage(typeof(ScanPage), item.Title);
+                        homePage.NavigateToPage(typeof(ScanPage), item.Title);
                     }
                 }
             });

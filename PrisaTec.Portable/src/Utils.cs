@@ -69,7 +69,7 @@ namespace PrisaTec.Portable
             return status;
         }
 
-        public static void SetCultureToUSEnglish(string culturename)
+        public static void SetCulture(string culturename)
         {
             if (culturename.Contains("Chinese"))
             {

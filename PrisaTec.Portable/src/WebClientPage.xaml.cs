@@ -14,7 +14,7 @@ namespace PrisaTec.Portable
     public partial class WebClientPage : ContentPage
     {
         #region Variable Declaration       
-        HorizontalViewModel horizontalMoodel;      
+        HorizontalViewModel horizontalModel;      
         int LangCount;
         public static bool uselan = false;
         /// <summary>
@@ -50,7 +50,7 @@ namespace PrisaTec.Portable
             // Set before any control is built, so that GenerateApiUrl can choose the locale form
             // on the first load.
             uselan = true;         
-            horizontalMoodel = new HorizontalViewModel(ConfigurePage.webHorizontalItems);
+            horizontalModel = new HorizontalViewModel(ConfigurePage.webHorizontalItems);
             if (HomePageMaster.IsOMIApplication)
             {
                 LoadTabViewControl();
@@ -284,10 +284,10 @@ namespace PrisaTec.Portable
         }
 
         /// <summary>
-        /// Build Horizontal Scallbar
+        /// Build Horizontal Scrollbar
         /// </summary>
         /// <returns>Horizontal Listview Load</returns>
-        private HorizontalListView.HorizontalListView HorizontalScallBar()
+        private HorizontalListView.HorizontalListView HorizontalScrollBar()
         {
             DataTemplate dataTemplate = new DataTemplate(() =>
             {
@@ -305,13 +305,13 @@ namespace PrisaTec.Portable
                 ItemTemplate = dataTemplate,
                 HorizontalOptions = LayoutOptions.FillAndExpand
             };
-            // Both bindings resolve against horizontalMoodel, which is set as the binding context
+            // Both bindings resolve against horizontalModel, which is set as the binding context
             // below.
             horizontalListView.SetBinding(HorizontalListView.HorizontalListView.ItemsSourceProperty, "HorizontalItems");
             horizontalListView.SetBinding(HorizontalListView.HorizontalListView.SelectedItemProperty, "SelectedItem");
 
 
-            horizontalListView.BindingContext = horizontalMoodel;
+            horizontalListView.BindingContext = horizontalModel;
             return horizontalListView;
         }
         public static void LoadNavNode(WebView webViewControl, string NavigationNode)
@@ -410,7 +410,7 @@ namespace PrisaTec.Portable
             // next launch.
             await SecureStorage.SetAsync(MainPage.LCID, Constants.UserConfiguredLangLcid);
             await SecureStorage.SetAsync(MainPage.USER_CONFIGURED_LANGUAGE, Constants.UserConfiguredLanguage);
-            Utils.SetCultureToUSEnglish(Constants.UserConfiguredLanguage);
+            Utils.SetCulture(Constants.UserConfiguredLanguage);
             // The page reloads as the single symbol view, even when it was showing tabs.
             LoadSymbolControl();
         }

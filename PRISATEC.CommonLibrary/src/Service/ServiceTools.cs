@@ -70,13 +70,13 @@ namespace PRISATEC.CommonLibrary.Service
 
         public static HomeNodeUtility GetSymbolR2(string response)
         {
-            HomeNodeUtility Root2ndNodes = null;
+            HomeNodeUtility homeNode = null;
             if (response != null && !string.IsNullOrEmpty(response))
             {
-                Root2ndNodes = JsonConvert.DeserializeObject<HomeNodeUtility>(response);
+                homeNode = JsonConvert.DeserializeObject<HomeNodeUtility>(response);
             }
 
-            return Root2ndNodes;
+            return homeNode;
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace PrisaTec.Portable.Service
 
             if (!Constants.IsAnonymus)
             {
-                GetDomaninAndUsername(ConfigurePage.userName, out userName, out domain);
+                GetDomainAndUsername(ConfigurePage.userName, out userName, out domain);
                 api_Helper.SetCredential(userName, ConfigurePage.password, domain);
             }
 
@@ -109,7 +109,7 @@ namespace PrisaTec.Portable.Service
 
             string userName = string.Empty;
             string domain = string.Empty;
-            GetDomaninAndUsername(ConfigurePage.userName, out userName, out domain);
+            GetDomainAndUsername(ConfigurePage.userName, out userName, out domain);
             RestServiceHelper api_Helper = new RestServiceHelper();
             api_Helper.SetCredential(userName, ConfigurePage.password, domain);
 
@@ -172,7 +172,7 @@ namespace PrisaTec.Portable.Service
                 HttpWebRequest.DefaultCachePolicy = new System.Net.Cache.HttpRequestCachePolicy(System.Net.Cache.HttpRequestCacheLevel.Default);
                 HttpWebRequest request = WebRequest.Create(string.Format("{0}{1}/{2}{3}", httpProtocol, ConfigurePage.serverName, ConfigurePage.webSite, Constants.GetReadSettings)) as HttpWebRequest;
                 request.Timeout = 6000;
-                GetDomaninAndUsername(ConfigurePage.userName, out userName, out domain);
+                GetDomainAndUsername(ConfigurePage.userName, out userName, out domain);
 
                 request.CachePolicy = new System.Net.Cache.HttpRequestCachePolicy(System.Net.Cache.HttpRequestCacheLevel.NoCacheNoStore);
                 request.CookieContainer = new CookieContainer();
@@ -242,7 +242,7 @@ namespace PrisaTec.Portable.Service
         {
             string userName = string.Empty;
             string domain = string.Empty;
-            GetDomaninAndUsername(ConfigurePage.userName, out userName, out domain);
+            GetDomainAndUsername(ConfigurePage.userName, out userName, out domain);
             RestServiceHelper api_Helper = new RestServiceHelper();
             api_Helper.SetCredential(userName, ConfigurePage.password, domain);
 
@@ -288,7 +288,7 @@ namespace PrisaTec.Portable.Service
             
             string userName = string.Empty;
             string domain = string.Empty;
-            GetDomaninAndUsername(ConfigurePage.userName, out userName, out domain);
+            GetDomainAndUsername(ConfigurePage.userName, out userName, out domain);
             RestServiceHelper api_Helper = new RestServiceHelper();
             api_Helper.SetCredential(userName, ConfigurePage.password, domain);
 
@@ -344,7 +344,7 @@ namespace PrisaTec.Portable.Service
 
             string userName = string.Empty;
             string domain = string.Empty;
-            GetDomaninAndUsername(ConfigurePage.userName, out userName, out domain);
+            GetDomainAndUsername(ConfigurePage.userName, out userName, out domain);
 
             RestServiceHelper api_Helper = new RestServiceHelper();
             api_Helper.SetCredential(userName, ConfigurePage.password, domain);
@@ -396,7 +396,7 @@ namespace PrisaTec.Portable.Service
             return languageList;
         }
 
-        private static void GetDomaninAndUsername(string userInfo, out string userName, out string domainName)
+        private static void GetDomainAndUsername(string userInfo, out string userName, out string domainName)
         {
             if (string.IsNullOrEmpty(userInfo))
             {
